@@ -56,8 +56,8 @@ namespace ClipDetail
                     ObjectIdCollection toRemove = new ObjectIdCollection();
                     toRemove.Add(circle.ObjectId);
                     ObjectIdCollection trimIds = new ObjectIdCollection();
-                    // Trim results are committed in this inner transaction so they have ids that
-                    // the outer transaction can open below.
+                    // Trim results are added to the outer transaction, so a cancelled placement
+                    // drops them together with the circle and the copies.
                     using (OpenCloseTransaction t2 = db.TransactionManager.StartOpenCloseTransaction())
                     {
                         foreach (ObjectId id in allIds)
@@ -73,7 +73,7 @@ namespace ClipDetail
                                     {
                                         newEnt.SetPropertiesFrom(ent);
                                         btr.AppendEntity(newEnt);
-                                        t2.AddNewlyCreatedDBObject(newEnt, true);
+                                        t1.AddNewlyCreatedDBObject(newEnt, true);
                                         trimIds.Add(newEnt.ObjectId);
                                     }
                                 }
@@ -121,8 +121,7 @@ namespace ClipDetail
                     } while (jigResult.Status == PromptStatus.Keyword);
 
                     // Returning without Commit rolls back the outer transaction, dropping the
-                    // circle and the copies, while the trim pieces from the committed inner
-                    // transaction remain.
+                    // circle, the copies and the trim pieces.
                     if (jigResult.Status != PromptStatus.OK)
                     {
                         return;

@@ -51,9 +51,9 @@ namespace ClipDetail.Tests
         [InlineData("5,0|0|2|20,20", "CIRCLE 5,0,0 2|LINE 18,20,0 22,20,0|CIRCLE 20,20,0 2")]
         // An empty reply at the scale prompt keeps the scale given before.
         [InlineData("5,0|2|SC|3|SC||20,20", "CIRCLE 5,0,0 2|LINE 14,20,0 26,20,0|CIRCLE 20,20,0 6")]
-        // Input ending at the radius prompt adds nothing; at the insertion prompt only the trimmed piece stays.
+        // Input ending at the radius or the insertion prompt adds nothing.
         [InlineData("5,0", "")]
-        [InlineData("5,0|2", "LINE 3,0,0 7,0,0")]
+        [InlineData("5,0|2", "")]
         public void DetailBranches(string replies, string added)
         {
             string[] drawing = Drawing(new[] { "LINE", "0,0", "10,0", "DETAIL" }.Concat(replies.Split('|')).ToArray());
