@@ -18,8 +18,8 @@ namespace ClipDetail
             {
                 // Turns the world extents into view coordinates, so width, height and center are
                 // measured in the view plane.
-                Matrix3d eye2World = Matrix3d.WorldToPlane(view.ViewDirection) * Matrix3d.Displacement(Point3d.Origin - view.Target) * Matrix3d.Rotation(view.ViewTwist, view.ViewDirection, view.Target);
-                ext.TransformBy(eye2World);
+                Matrix3d world2Eye = Matrix3d.WorldToPlane(view.ViewDirection) * Matrix3d.Displacement(Point3d.Origin - view.Target) * Matrix3d.Rotation(view.ViewTwist, view.ViewDirection, view.Target);
+                ext.TransformBy(world2Eye);
                 view.Width = ext.MaxPoint.X - ext.MinPoint.X;
                 view.Height = ext.MaxPoint.Y - ext.MinPoint.Y;
                 view.CenterPoint = new Point2d((ext.MaxPoint.X + ext.MinPoint.X) / 2, (ext.MaxPoint.Y + ext.MinPoint.Y) / 2);
